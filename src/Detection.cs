@@ -808,6 +808,8 @@ public class Detection : MonoBehaviour
                     
                     audio.Play();
                 }
+                // Speed 1 again, since ArmAnimationReverse leaves the clip at -1 for a second trip.
+                truck1Aram.animation["armanimationtruck2"].speed = 1;
                 truck1Aram.gameObject.GetComponent<Animation>().Play();
                 StartCoroutine(ArmAnimationReverse(6.0f));
             }
