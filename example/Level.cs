@@ -64,12 +64,7 @@ public static class Level
     static void BuildA(GameObject cars)
     {
         Detection truck = Truck("truck1", cars, 0, 0);
-        truck.gameObject.tag = "Cars";
-        Box(truck.gameObject, 2, 1, 2);
-        GameObject arm = Make("pviotArm", truck.gameObject, 0, 2, 0);
-        Animation armAnimation = arm.AddComponent<Animation>();
-        armAnimation.AddClip("armanimationtruck2", 2);
-        armAnimation.AddClip("armanimationtruck", 2);
+        GameObject arm = Arm(truck, "pviotArm", "armanimationtruck2", "armanimationtruck");
         GameObject loadedBarrel = Make("BarrelLoaded", truck.gameObject, 0, 2, -1);
         loadedBarrel.tag = "barrel";
         Detection carrier = Truck("truck", cars, 12, 8);
@@ -115,12 +110,7 @@ public static class Level
         load.SetActive(false);
 
         Detection digger = Truck("digger", cars, 0, 0);
-        digger.gameObject.tag = "Cars";
-        Box(digger.gameObject, 2, 1, 2);
-        GameObject arm = Make("diggerArm", digger.gameObject, 0, 2, 1);
-        Animation armAnimation = arm.AddComponent<Animation>();
-        armAnimation.AddClip("AniDiggerDig", 2);
-        armAnimation.AddClip("AniDiggertcrain2B", 2);
+        GameObject arm = Arm(digger, "diggerArm", "AniDiggerDig", "AniDiggertcrain2B");
         GameObject bucketDirt = Make("bucketDirt", arm, 0, 2, 2);
         bucketDirt.SetActive(false);
         GameObject cab = Make("cabCamera", digger.gameObject, 0, 2, 0);
@@ -169,6 +159,21 @@ public static class Level
         truck.AddComponent<Rigidbody>();
         truck.AddComponent<CarController>();
         return truck.AddComponent<Detection>();
+    }
+
+    /// <summary>
+    /// Makes the truck the level starts with the one tagged Cars, gives it a box, and makes its
+    /// arm, whose default clip comes first.
+    /// </summary>
+    static GameObject Arm(Detection truck, string name, string defaultClip, string otherClip)
+    {
+        truck.gameObject.tag = "Cars";
+        Box(truck.gameObject, 2, 1, 2);
+        GameObject arm = Make(name, truck.gameObject, truck.transform.position.x, 2, truck.transform.position.z);
+        Animation animation = arm.AddComponent<Animation>();
+        animation.AddClip(defaultClip, 2);
+        animation.AddClip(otherClip, 2);
+        return arm;
     }
 
     static void Marker(string name, float x, float z, float heading)

@@ -307,6 +307,14 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// The enabled boxes of active objects.
+        /// </summary>
+        internal static IEnumerable<BoxCollider> Boxes()
+        {
+            return objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<BoxCollider>().Where(b => b.enabled);
+        }
+
         internal static void Run(MonoBehaviour owner, IEnumerator routine)
         {
             Routine r = new Routine { owner = owner, routine = routine };
@@ -334,7 +342,7 @@ namespace UnityEngine
 
         static void Collide()
         {
-            List<BoxCollider> boxes = objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<BoxCollider>().Where(b => b.enabled).ToList();
+            List<BoxCollider> boxes = Boxes().ToList();
             HashSet<(BoxCollider, BoxCollider)> now = new HashSet<(BoxCollider, BoxCollider)>();
             foreach (BoxCollider a in boxes.Where(b => b.rigidbody != null))
             {
@@ -588,10 +596,10 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance)
         {
             hit = new RaycastHit();
-            foreach (BoxCollider box in Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<BoxCollider>())
+            foreach (BoxCollider box in Engine.Boxes())
             {
                 float t = box.Enter(origin, direction);
-                if (box.enabled && t >= 0 && t <= distance)
+                if (t >= 0 && t <= distance)
                 {
                     distance = t;
                     hit.collider = box;
