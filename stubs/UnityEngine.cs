@@ -288,7 +288,7 @@ namespace UnityEngine
         /// Calls the named method, public or not, with the value converted to its one parameter;
         /// an exception it throws is printed, as the engine logs it, and null is returned.
         /// </summary>
-        public static object Call(object target, string methodName, object value = null)
+        internal static object Call(object target, string methodName, object value = null)
         {
             MethodInfo method = target.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             if (method == null)
