@@ -278,7 +278,7 @@ public class Detection : MonoBehaviour
                         {
                             AnimationTruckOneStart(animationStates);
                             print("enum2");
-                            animationStateCheck = false;
+                            animationStateCheck = true;
                         }
 
                     }
@@ -440,8 +440,11 @@ public class Detection : MonoBehaviour
             animationStateCheck = false;
 
             // Started by name, so it can be stopped with StopCoroutine("GameCom"); it ends the
-            // level 4 seconds after the dump starts.
-            StartCoroutine("GameCom", 4);
+            // level 4 seconds after the last dump starts.
+            if (!pickTwoTime || pickCounter == 1)
+            {
+                StartCoroutine("GameCom", 4);
+            }
         }
     }
 
@@ -841,7 +844,6 @@ public class Detection : MonoBehaviour
                 truck1Aram.animation["armanimationtruck"].speed = 1;
                 truck1Aram.gameObject.GetComponent<Animation>().Play("armanimationtruck");
                 StartCoroutine(ChangeTruckDelay(4.0f));
-                parking3Check = false;
             }
         }
 
@@ -851,7 +853,6 @@ public class Detection : MonoBehaviour
             {
                 diggerArm.gameObject.GetComponent<Animation>().PlayQueued("AniDiggertcrain2B", QueueMode.PlayNow);
                 StartCoroutine(DirtDownAnimation(0.3f));
-                parking3bCheck = false;
             }
 
         }

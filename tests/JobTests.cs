@@ -98,7 +98,7 @@ public class JobTests
     {
         Level.Build("A", true);
         Transform barrel = Find("Barrel").transform;
-        Play("drive Parking2", Tap, "wait 6.5", "drive Parking3", Tap);
+        Play("drive Parking2", Tap, "wait 6.5", "drive Parking3", Tap, "wait 0.5", Tap);
         barrel.position = Find("Cars/truck").transform.position;
         Play("wait 4.1");
         Assert.Equal(3, barrel.position.x, 4);
@@ -163,6 +163,12 @@ public class JobTests
         Assert.True(truckb.GetComponent<Rotation>().enabled);
         Assert.True(truckb.GetComponent<Detection>().enabled);
         Assert.Single(log.ToString().Split('\n'), line => line.StartsWith("Interstitial"));
+
+        Level.Build("B", true);
+        Play("drive Parking2b", Tap, "wait 1", "drive Parking3b", "wait 5");
+        Assert.False(GamePlayScript.isGameOver);
+        Play("drive Parking2b", Tap, "wait 1", "drive Parking3b", "wait 4.1");
+        Assert.True(GamePlayScript.isGameOver);
     }
 
     [Fact]
@@ -207,6 +213,11 @@ public class JobTests
         Animation arm = Find("Cars/truck1/pviotArm").GetComponent<Animation>();
         Play(Tap, "drive Parking2", "click 100 100");
         Assert.Null(arm.playing);
+
+        Level.Build("B", false);
+        Find("Cars/digger").GetComponent<Detection>().emscreen = Detection.enMenuScreen.Truck2;
+        Play("drive Parking3b", Tap, "wait 0.5", Tap, "wait 0.5");
+        Assert.Equal(2, log.ToString().Split('\n').Count(line => line == "diggerArm plays AniDiggertcrain2B"));
     }
 
     [Fact]
