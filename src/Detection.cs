@@ -216,8 +216,6 @@ public class Detection : MonoBehaviour
 
         UpperCamera = GameObject.FindWithTag("MainCamera").GetComponent<Camera>();
 
-        layerMask = layerMask;
-
         startDetection = false;
         start = Time.time;
         loading1 = (Texture2D)Resources.Load("GamePlay/loading1", typeof(Texture2D));
@@ -482,7 +480,7 @@ public class Detection : MonoBehaviour
             {
                 if (pickCounter == 1)
                 {
-                    parking3Check = false; ;
+                    parking3Check = false;
                     if (barrel)
                     {
                         barrel.gameObject.SetActive(false);
@@ -839,7 +837,7 @@ public class Detection : MonoBehaviour
         {
             // The clip is set to speed 1 first, since ChangeTruckDelay leaves it at -1 after
             // playing it backwards.
-            if (parking3Check && parking3Check)
+            if (parking3Check)
             {
                 truck1Aram.animation["armanimationtruck"].speed = 1;
                 truck1Aram.gameObject.GetComponent<Animation>().Play("armanimationtruck");
@@ -849,7 +847,7 @@ public class Detection : MonoBehaviour
 
         else if (a == 4)
         {
-            if (parking3bCheck && parking3bCheck)
+            if (parking3bCheck)
             {
                 diggerArm.gameObject.GetComponent<Animation>().PlayQueued("AniDiggertcrain2B", QueueMode.PlayNow);
                 StartCoroutine(DirtDownAnimation(0.3f));
