@@ -53,7 +53,7 @@ public class ConfirmationExitDialog
 			GUI.DrawTexture (rect, dialog);
 			
 			GUI.skin = button_yes;
-			if (GUI.Button (new Rect (Utils.getX (240), Utils.getY (300), Utils.getX ((button_yes.button).active.background.width), Utils.getY ((button_yes.button).active.background.height)), string.Empty)) {
+			if (GUI.Button (new Rect (Utils.getX (240), Utils.getY (300), Utils.getX (button_yes.button.active.background.width), Utils.getY (button_yes.button.active.background.height)), string.Empty)) {
 				// Raises the event with no null check, so it needs a subscriber before the dialog
 				// is shown.
 				Exit_Button_Yes_OnClick ();
@@ -62,7 +62,7 @@ public class ConfirmationExitDialog
 			GUI.skin = button_no;
 			// The No button takes its size from the Yes skin, so both buttons come out the same
 			// size.
-			if (GUI.Button (new Rect (Utils.getX (430), Utils.getY (300), Utils.getX ((button_yes.button).active.background.width), Utils.getY ((button_yes.button).active.background.height)), string.Empty)) {
+			if (GUI.Button (new Rect (Utils.getX (430), Utils.getY (300), Utils.getX (button_yes.button.active.background.width), Utils.getY (button_yes.button.active.background.height)), string.Empty)) {
 				Exit_Button_No_OnClick ();
 			}
 		}
