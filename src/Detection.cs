@@ -600,9 +600,9 @@ public class Detection : MonoBehaviour
         yield return new WaitForSeconds(t);
         // Takes the first object tagged "barrel"; the barrel being carried must be the only one
         // with that tag.
-        GameObject temp = GameObject.FindGameObjectWithTag("barrel");
-        temp.transform.parent = changeTruck;
-        temp.AddComponent<Rigidbody>();
+        GameObject carriedBarrel = GameObject.FindGameObjectWithTag("barrel");
+        carriedBarrel.transform.parent = changeTruck;
+        carriedBarrel.AddComponent<Rigidbody>();
         truck1Aram.animation["armanimationtruck"].speed = -1;
         truck1Aram.animation["armanimationtruck"].time = truck1Aram.animation["armanimationtruck"].length;
         truck1Aram.gameObject.GetComponent<Animation>().Play("armanimationtruck");
@@ -796,9 +796,9 @@ public class Detection : MonoBehaviour
         }
     }
 
-    void AnimationTruckOneStart(int a)
+    void AnimationTruckOneStart(int state)
     {
-        if (a == 1)
+        if (state == 1)
         {
 
             if (parking2Check)
@@ -817,7 +817,7 @@ public class Detection : MonoBehaviour
 
         }
 
-        else if (a == 2)
+        else if (state == 2)
         {
             if (parking2bCheck)
             {
@@ -833,7 +833,7 @@ public class Detection : MonoBehaviour
             }
 
         }
-        else if (a == 3)
+        else if (state == 3)
         {
             // The clip is set to speed 1 first, since ChangeTruckDelay leaves it at -1 after
             // playing it backwards.
@@ -845,7 +845,7 @@ public class Detection : MonoBehaviour
             }
         }
 
-        else if (a == 4)
+        else if (state == 4)
         {
             if (parking3bCheck)
             {
@@ -859,9 +859,9 @@ public class Detection : MonoBehaviour
     /// <summary>
     /// obj needs a BoxCollider.
     /// </summary>
-    public void ColOnOff(GameObject obj,bool a)
+    public void ColOnOff(GameObject obj,bool on)
     {
-        obj.GetComponent<BoxCollider>().enabled = a;
+        obj.GetComponent<BoxCollider>().enabled = on;
         
     }
 
