@@ -11,12 +11,12 @@ using Xunit;
 /// Each test builds a level with the example's own code and plays it through the stand-in's step,
 /// as `dotnet run --project example` does.
 /// </summary>
-public class JobTests
+public class GameTests
 {
     const string Tap = "click 688 408";
     readonly StringWriter log = new StringWriter();
 
-    public JobTests()
+    public GameTests()
     {
         Console.SetOut(log);
     }
